@@ -155,10 +155,10 @@ public class FallingCube : MonoBehaviour
             transform.position = new Vector3(0, 6, 0);
             //Verringert die Abklingzeit des Cubes nachdem Kollisionsvorgang
             rb.drag = rb.drag * 0.98f;
-            int rnd = Random.Range(1, 5);
-            int rndPath = Random.Range(1, 9);
+            int rndMaterial = Random.Range(1, 5);
+            int rndShape = Random.Range(1, 9);
             //Die einzelnen Cases der Zufallszahl -> die Material des Cubes wird geändert
-            switch (rnd)
+            switch (rndMaterial)
             {
                 case 1:
                     GetComponent<MeshRenderer>().material = blueMaterial;
@@ -174,7 +174,7 @@ public class FallingCube : MonoBehaviour
                     break;
             }
             //Die einzelnen Cases der Zufallszahl -> die Form des Cubes wird geändert und die Grenzen 
-            switch (rndPath)
+            switch (rndShape)
             {
                 case 1:
                     transform.localScale = new Vector3(0.95f, 0.95f, 2.85f);
